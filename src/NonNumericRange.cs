@@ -1,0 +1,110 @@
+using System;
+using Newtonsoft.Json;
+
+namespace PriroTia.Common
+{
+    [JsonConverter(typeof(NonNumericRangeConverter))]
+    public readonly struct NonNumericRange<TValue> where TValue : struct, IComparable<TValue>
+    {
+        public readonly TValue Minimum;
+        public readonly TValue Maximum;
+
+        public NonNumericRange(TValue minimum, TValue maximum)
+        {
+            // Rejects inverted bounds; equal bounds are allowed and give a range holding one
+            // value.
+            if (minimum.CompareTo(maximum) > 0)
+                throw new ArgumentException($"The {nameof(minimum)} value cannot be greater than the {nameof(maximum)} value.");
+
+            Minimum = minimum;
+            Maximum = maximum;
+        }
+
+        public void Deconstruct(out TValue minimum, out TValue maximum)
+        {
+            minimum = Minimum;
+            maximum = Maximum;
+        }
+
+        public TValue Clamp(TValue value)
+        {
+            // Assumes Minimum <= Maximum, which the constructor enforces; a default struct has
+            // both bounds at default(TValue).
+            if (value.CompareTo(Minimum) < 0)
+                return Minimum;
+
+            return value.CompareTo(Maximum) > 0 ? Maximum : value;
+        }
+
+        public static implicit operator (TValue minimum, TValue maximum)(NonNumericRange<TValue> quantityRange) =>
+            (quantityRange.Minimum, quantityRange.Maximum);
+
+        public static implicit operator NonNumericRange<TValue>((TValue minimum, TValue maximum) value) =>
+            new NonNumericRange<TValue>(value.minimum, value.maximum);
+
+        /// <summary>
+        /// A single value becomes a degenerate range, e.g. 5 gives [5, 5].
+        /// </summary>
+        public static implicit operator NonNumericRange<TValue>(TValue value) =>
+            new NonNumericRange<TValue>(value, value);
+    }
+
+    internal class NonNumericRangeConverter : JsonConverter
+    {
+        public override bool CanConvert(Type objectType)
+        {
+            if (!objectType.IsConstructedGenericType)
+                return false;
+
+            // Unwraps Nullable<T> once and accepts any closed NonNumericRange<T>, so nullable
+            // range fields use this converter too.
+            return objectType.GetGenericTypeDefinition() == typeof(Nullable<>) ? CanConvert(objectType.GetGenericArguments()[0]) :
+                objectType.GetGenericTypeDefinition() == typeof(NonNumericRange<>);
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            if (value == null)
+                writer.WriteNull();
+            else
+            {
+                writer.WriteStartArray();
+                // Ranges are written as a two-element JSON array [minimum, maximum].
+                writer.WriteValue(value.GetField("Minimum"));
+                writer.WriteValue(value.GetField("Maximum"));
+                writer.WriteEndArray();
+            }
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            switch (reader.TokenType)
+            {
+                case JsonToken.StartArray:
+                    try
+                    {
+                        // Reads the two array elements in order; the raw token values go to the
+                        // constructor without conversion, so their runtime type must match TValue.
+                        reader.Read();
+                        var minimum = reader.Value;
+
+                        reader.Read();
+                        var maximum = reader.Value;
+
+                        return Activator.CreateInstance(objectType, minimum, maximum);
+                    }
+                    finally { reader.Read(); }
+
+                case JsonToken.Integer:
+                    // A bare integer is passed as the maximum with a byte 1 as the minimum, so the
+                    // constructor is called with a byte and the token value.
+                    return Activator.CreateInstance(objectType, (byte)0x01, reader.Value);
+
+                case JsonToken.Null:
+                    return null;
+            }
+
+            throw new JsonSerializationException();
+        }
+    }
+}
