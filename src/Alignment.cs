@@ -39,11 +39,10 @@ namespace PriroTia.Common
 		/// </summary>
 		public static Alignment operator +(Alignment alignment, Orderliness orderliness) => new Alignment(orderliness, alignment.Morality);
 		/// <summary>
-		/// Adding a Morality sums the raw enum integers, then passes that number in as a float. The
-		/// float constructor multiplies by 100 again, so a sum of 50 gives a float of 50, not 0.5.
-		/// The addition is checked and throws on int overflow.
+		/// Adding a Morality sums the raw enum integers, so Helpful + Harmful gives Neutral. The
+		/// addition is checked and throws on int overflow.
 		/// </summary>
-		public static Alignment operator +(Alignment alignment, Morality morality) => new Alignment(alignment.Orderliness, (float)checked((int)(float)alignment.Morality + (int)morality));
+		public static Alignment operator +(Alignment alignment, Morality morality) => new Alignment(alignment.Orderliness, (Morality)checked((int)(Morality)alignment.Morality + (int)morality));
 
 		public static implicit operator AlignmentValue<Orderliness>(Alignment alignment) => alignment.Orderliness;
 		public static implicit operator AlignmentValue<Morality>(Alignment alignment) => alignment.Morality;
@@ -64,25 +63,30 @@ namespace PriroTia.Common
 		public static implicit operator Alignment((AlignmentValue<Orderliness> o, AlignmentValue<Morality> m) value) => new Alignment(value.o, value.m);
 		public static implicit operator Alignment((AlignmentValue<Morality> m, AlignmentValue<Orderliness> o) value) => new Alignment(value.o, value.m);
 
-		private class Converter : JsonConverter<Alignment>
+		/// <summary>
+		/// Converts Alignment? so that a JSON null reads back as no alignment.
+		/// </summary>
+		private class Converter : JsonConverter<Alignment?>
 		{
-			public override void WriteJson(JsonWriter writer, Alignment value, JsonSerializer serializer)
+			public override void WriteJson(JsonWriter writer, Alignment? value, JsonSerializer serializer)
 			{
 				writer.WriteStartObject();
 				writer.WritePropertyName("orderliness");
-				serializer.Serialize(writer, value.Orderliness.FloatValue);
+				serializer.Serialize(writer, value.Value.Orderliness.FloatValue);
 				writer.WritePropertyName("morality");
-				serializer.Serialize(writer, value.Morality.FloatValue);
+				serializer.Serialize(writer, value.Value.Morality.FloatValue);
 				writer.WriteEndObject();
 			}
 
-			public override Alignment ReadJson(JsonReader reader, Type objectType, Alignment existingValue, bool hasExistingValue, JsonSerializer serializer)
+			public override Alignment? ReadJson(JsonReader reader, Type objectType, Alignment? existingValue, bool hasExistingValue, JsonSerializer serializer)
 			{
+				if (reader.TokenType == JsonToken.Null)
+					return null;
 				var obj = JObject.Load(reader);
-				// A missing key falls back to Neutral. Present values go through the serializer as
-				// AlignmentValue.
-				var orderliness = obj["orderliness"]?.ToObject<AlignmentValue<Orderliness>>(serializer) ?? Common.Orderliness.Neutral;
-				var morality = obj["morality"]?.ToObject<AlignmentValue<Morality>>(serializer) ?? Common.Morality.Neutral;
+				// A missing key falls back to Neutral. Present values are read as the floats that
+				// were written.
+				AlignmentValue<Orderliness> orderliness = obj["orderliness"] is { } o ? o.ToObject<float>(serializer) : Common.Orderliness.Neutral;
+				AlignmentValue<Morality> morality = obj["morality"] is { } m ? m.ToObject<float>(serializer) : Common.Morality.Neutral;
 				return new Alignment(orderliness, morality);
 			}
 		}

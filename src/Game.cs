@@ -20,7 +20,7 @@ namespace PriroTia.Common
     /// The connector is always written, even when it holds the default value 0.
     /// </summary>
     [JsonProperty(PropertyName = "connector", DefaultValueHandling = DefaultValueHandling.Include)]
-    public ConnectorType Connector;
+    public Connector Connector;
     [JsonProperty(PropertyName = "hidden")]
     public HiddenState Hidden;
 
@@ -28,9 +28,9 @@ namespace PriroTia.Common
     /// Path defaults to empty, and guide and connector to 0. Hidden stays Public, the zero value.
     /// </summary>
     public Game(string name, string id) : this(name, id, string.Empty, 0, 0) { }
-    public Game(string name, string id, string path, ConnectorType connector) : this(name, id, path, 0, connector) { }
+    public Game(string name, string id, string path, Connector connector) : this(name, id, path, 0, connector) { }
 
-    public Game(string name, string id, string path, uint guide, ConnectorType connector)
+    public Game(string name, string id, string path, uint guide, Connector connector)
     {
       ID = id;
       Name = name;
@@ -44,7 +44,7 @@ namespace PriroTia.Common
     /// defaults to Public.
     /// </summary>
     [JsonConstructor]
-    public Game(string name, string id, string path, uint guide, ConnectorType connector, HiddenState hidden = HiddenState.Public)
+    public Game(string name, string id, string path, uint guide, Connector connector, HiddenState hidden = HiddenState.Public)
     {
       Name = name;
       ID = id;

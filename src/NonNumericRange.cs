@@ -70,8 +70,8 @@ namespace PriroTia.Common
             {
                 writer.WriteStartArray();
                 // Ranges are written as a two-element JSON array [minimum, maximum].
-                writer.WriteValue(value.GetField("Minimum"));
-                writer.WriteValue(value.GetField("Maximum"));
+                serializer.Serialize(writer, value.GetField("Minimum"));
+                serializer.Serialize(writer, value.GetField("Maximum"));
                 writer.WriteEndArray();
             }
         }
@@ -83,15 +83,16 @@ namespace PriroTia.Common
                 case JsonToken.StartArray:
                     try
                     {
-                        // Reads the two array elements in order; the raw token values go to the
-                        // constructor without conversion, so their runtime type must match TValue.
+                        // Reads the two array elements in order, each as TValue through the
+                        // serializer, into the range type under any Nullable.
+                        var rangeType = Nullable.GetUnderlyingType(objectType) ?? objectType;
                         reader.Read();
-                        var minimum = reader.Value;
+                        var minimum = serializer.Deserialize(reader, rangeType.GetGenericArguments()[0]);
 
                         reader.Read();
-                        var maximum = reader.Value;
+                        var maximum = serializer.Deserialize(reader, rangeType.GetGenericArguments()[0]);
 
-                        return Activator.CreateInstance(objectType, minimum, maximum);
+                        return Activator.CreateInstance(rangeType, minimum, maximum);
                     }
                     finally { reader.Read(); }
 

@@ -31,7 +31,7 @@ namespace PriroTia.Common
     /// whole parameter.
     /// </summary>
     [JsonConstructor]
-    public ParameterColor(string name, string id, string hexColor) : base(name, id, ParameterType.HexColor)
+    public ParameterColor(string name, string id, [JsonProperty(PropertyName = "value")] string hexColor) : base(name, id, ParameterType.HexColor)
     {
       if (!HexColorConverter.TryParse(hexColor, out Value))
         throw new ArgumentException("Unknown color code.", nameof(hexColor));

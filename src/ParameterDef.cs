@@ -76,7 +76,7 @@ namespace PriroTia.Common
                     var options = new JObject();
                     json["options"] = options;
 
-                    foreach(Parameter v in value.Items)
+                    foreach(Parameter v in value)
                     {
                         var jo = options[v.ID] = new JObject();
                         jo["name"] = v.Name;
@@ -96,7 +96,7 @@ namespace PriroTia.Common
                 var type = json["type"].ToObject<ParameterType>(serializer);
                 if (type == ParameterType.Options)
                 {
-                    var items = json["items"]?.ToObject<List<Parameter>>(serializer) ?? new List<Parameter>();
+                    var items = (json["options"] as JObject)?.Properties().Select(p => new Parameter(p.Value.Value<string>("name"), p.Name) { Priority = p.Value.Value<int?>("priority") ?? 0 }).ToList() ?? new List<Parameter>();
                     return new ParameterDef(name, id, items);
                 }
 

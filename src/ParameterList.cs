@@ -124,8 +124,9 @@ namespace PriroTia.Common
 
             public override ParameterList ReadJson(JsonReader reader, Type objectType, ParameterList existingValue, bool hasExistingValue, JsonSerializer serializer)
             {
-                var read = serializer.Deserialize<Dictionary<string, ParameterDef>>(reader);
-                return read == null ? null : new ParameterList(read);
+                // Each definition's ID is its key, given back to it before it is read.
+                var read = serializer.Deserialize<Dictionary<string, JObject>>(reader);
+                return read == null ? null : new ParameterList(read.ToDictionary(kv => kv.Key, kv => { kv.Value["id"] = kv.Key; return kv.Value.ToObject<ParameterDef>(serializer); }));
             }
         }
     }

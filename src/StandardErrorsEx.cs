@@ -14,9 +14,9 @@ namespace PriroTia.Common;
 public static class StandardErrorsEx
 {
     /// <summary>
-    /// Each connector type is stored only when it can be found by name. A missing name leaves no
-    /// dictionary entry, so the ConnectorNotConnected lookups below would throw
-    /// KeyNotFoundException for it.
+    /// Each connector type is stored only when it can be found by name among the program's loaded
+    /// types. A missing name leaves no dictionary entry, and the ConnectorNotConnected lookups
+    /// below then match nothing for it.
     /// </summary>
     private static void TryLoadConnectorTypes()
     {
@@ -32,9 +32,8 @@ public static class StandardErrorsEx
         if (TypeEx.TryFindByName("InjectConnector", out type)) _connectorTypes["InjectConnector"] = type;
     }
     /// <summary>
-    /// Nothing in this class calls TryLoadConnectorTypes. Until this dictionary is filled, any
-    /// constructed generic Type passed to ConnectorNotConnected reaches an indexer on a key that
-    /// may be absent.
+    /// Filled by TryLoadConnectorTypes each time the ConnectorNotConnected message reads it, so
+    /// connector types loaded after this class still count.
     /// </summary>
     private static ConcurrentDictionary<string, Type> _connectorTypes = new ConcurrentDictionary<string, Type>();
 
@@ -74,7 +73,7 @@ public static class StandardErrorsEx
                     if (x == null || x.Length == 0) return "This effect is disabled.";
                     // True appends the pack-configuration clause before the final period. False
                     // gives the same text as having no argument.
-                    if (x[0] is bool b) return $"This effect is disabled{(b ? " by the pack configuration." : string.Empty)}.";
+                    if (x[0] is bool b) return $"This effect is disabled{(b ? " by the pack configuration" : string.Empty)}.";
                     return "This effect is disabled.";
                 }
             )
@@ -129,30 +128,31 @@ public static class StandardErrorsEx
                     if (!t.IsConstructedGenericType) return $"Connector could not connect to the game.";
 
                     t = t.GetGenericTypeDefinition();
+                    TryLoadConnectorTypes();
                     // Types are matched in the order written, so the first base that matches
                     // decides the hint. Only open-generic definitions reach this point, because
                     // non-generic or unconstructed types return early at the checks above.
-                    if (TypeEx.InheritsOpenGeneric(t, _connectorTypes["SimpleTCPBase<>"]))
+                    if (TypeEx.InheritsOpenGeneric(t, _connectorTypes.GetValueOrDefault("SimpleTCPBase<>")))
                         return $"Connector could not connect to the game. Check the IP/port and try again.";
-                    if (TypeEx.InheritsOpenGeneric(t, _connectorTypes["FileConnector"]))
+                    if (TypeEx.InheritsOpenGeneric(t, _connectorTypes.GetValueOrDefault("FileConnector")))
                         return $"Connector could not connect to the game. Check the connector file paths and try again.";
-                    if (TypeEx.InheritsOpenGeneric(t, _connectorTypes["MemoryBufferConnector"]))
+                    if (TypeEx.InheritsOpenGeneric(t, _connectorTypes.GetValueOrDefault("MemoryBufferConnector")))
                         return $"Connector could not connect to the game. Check that the target game is running and verify the buffer addresses.";
                     // IsAssignableTo is called on an open generic definition here. It is true when
                     // that definition derives from or implements the connector type.
-                    if (t.IsAssignableTo(_connectorTypes["LuaConnector"]))
+                    if (t.IsAssignableTo(_connectorTypes.GetValueOrDefault("LuaConnector")))
                         return $"Connector could not connect to the game. Check that the emulator and connector script are both running.";
-                    if (t.IsAssignableTo(_connectorTypes["BizhawkConnector"]))
+                    if (t.IsAssignableTo(_connectorTypes.GetValueOrDefault("BizhawkConnector")))
                         return $"Connector could not connect to the game. Check that BizHawk and the connector plugin are both running.";
-                    if (t.IsAssignableTo(_connectorTypes["DolphinConnector"]))
+                    if (t.IsAssignableTo(_connectorTypes.GetValueOrDefault("DolphinConnector")))
                         return $"Connector could not connect to the game. Check that you are using the PriroTia edition of Dolphin and that it is running.";
-                    if (t.IsAssignableTo(_connectorTypes["CemuConnector"]))
+                    if (t.IsAssignableTo(_connectorTypes.GetValueOrDefault("CemuConnector")))
                         return $"Connector could not connect to the game. Check that you are using a supported version of Cemu and that it is running.";
-                    if (t.IsAssignableTo(_connectorTypes["PCSX2Connector"]))
+                    if (t.IsAssignableTo(_connectorTypes.GetValueOrDefault("PCSX2Connector")))
                         return $"Connector could not connect to the game. Check that you are using a supported version of PCSX2 and that it is running.";
-                    if (t.IsAssignableTo(_connectorTypes["ScummVMConnector"]))
+                    if (t.IsAssignableTo(_connectorTypes.GetValueOrDefault("ScummVMConnector")))
                         return $"Connector could not connect to the game. Check that you are using a supported version of ScummVM and that it is running.";
-                    if (t.IsAssignableTo(_connectorTypes["InjectConnector"]))
+                    if (t.IsAssignableTo(_connectorTypes.GetValueOrDefault("InjectConnector")))
                         return $"Connector could not connect to the game. Check that the target game is the correct version and is running.";
                     return $"Connector could not connect to the game.";
                 }
@@ -451,7 +451,7 @@ public static class StandardErrorsEx
         },
         {
             StandardErrors.NoSession, new ErrorMessage(
-                "No active game session.."
+                "No active game session."
             )
         },
         {

@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 namespace PriroTia.Common
 {
     [Serializable]
+    [JsonConverter(typeof(FallbackJsonNameAttribute.Converter))]
     public class UserRecord : IEquatable<UserRecord>, ICloneable
     {
         /// <summary>
@@ -84,11 +85,11 @@ namespace PriroTia.Common
         {
             switch(encoding)
             {
-                case TextEncoding.Unicode:
+                case TextEncoding.UTF8:
                     // Returns the name as given, using the filtered form only when no name was
                     // supplied. Any encoding other than Unicode gets the filtered form.
                     return _rawName ?? PortableName;
-                case TextEncoding.ASCII:
+                case TextEncoding.Ascii:
                 default:
                     return PortableName;
             }

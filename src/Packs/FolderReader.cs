@@ -23,7 +23,7 @@ namespace PriroTia.Common.Packs
 
 				var manifest = new Dictionary<string, Dictionary<string, string>>();
 				var settings = new Dictionary<string, UISettingsEntry>();
-				pack = new PackFile { ConnectorType = ConnectorType.NullConnector };
+				pack = new PackFile { ConnectorType = Connector.Null };
 
 				var id = 0;
 				AddFolder(pack, manifest, settings, sourcePath, ref id, sourcePath, includeResources, null);

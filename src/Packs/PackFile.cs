@@ -35,7 +35,7 @@ namespace PriroTia.Common.Packs
 		[JsonProperty(PropertyName = "updateURL")]
 		public string UpdateURL;
 		[JsonProperty(PropertyName = "connectorType")]
-		public ConnectorType ConnectorType;
+		public Connector ConnectorType;
 		[JsonProperty(PropertyName = "publicKey")]
 		public string PublicKey;
 		[JsonProperty(PropertyName = "minCCVersion")]
@@ -378,7 +378,9 @@ namespace PriroTia.Common.Packs
 			public ulong fileVersion;
 			public string updateURL;
 			public string downloadURL;
-			public ConnectorType connectorType;
+			public Connector connectorType;
+			public string minCCVersion;
+			public string maxCCVersion;
 
 			public static explicit operator PackFileInfo(PackFile packFile) => GetFileInfo(packFile);
 		}
@@ -392,7 +394,7 @@ namespace PriroTia.Common.Packs
 					var data = await wc.DownloadDataTaskAsync(UpdateURL);
 					var file = JsonConvert.DeserializeObject<PackFileInfo>(Encoding.UTF8.GetString(data));
 
-					if (file.packVersion < PackVersion)
+					if (file.packVersion <= PackVersion)
 						return (true, false, string.Empty, null);
 
 					data = await wc.DownloadDataTaskAsync(file.downloadURL);
@@ -426,6 +428,8 @@ namespace PriroTia.Common.Packs
 			pack.FileVersion = info.fileVersion;
 			pack.UpdateURL = info.updateURL;
 			pack.ConnectorType = info.connectorType;
+			pack.MinCCVersion = info.minCCVersion;
+			pack.MaxCCVersion = info.maxCCVersion;
 		}
 
 		private static PackFileInfo GetFileInfo(PackFile pack)
@@ -439,7 +443,9 @@ namespace PriroTia.Common.Packs
 				packVersion = pack.PackVersion,
 				fileVersion = pack.FileVersion,
 				updateURL = pack.UpdateURL,
-				connectorType = pack.ConnectorType
+				connectorType = pack.ConnectorType,
+				minCCVersion = pack.MinCCVersion,
+				maxCCVersion = pack.MaxCCVersion
 			};
 		}
 
