@@ -1,5 +1,3 @@
-using System.Reflection;
-
 namespace System
 {
     public static class ObjectEx
@@ -10,9 +8,8 @@ namespace System
         public static TResult Pipe<T, TResult>(this T value, Func<T, TResult> func) => func(value);
 
         /// <summary>
-        /// The value of the named instance field, read by reflection.
+        /// The value of the named public field, read by reflection.
         /// </summary>
-        public static object GetField(this object value, string name)
-            => value.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(value);
+        public static object GetField(this object value, string name) => value.GetType().GetField(name).GetValue(value);
     }
 }
