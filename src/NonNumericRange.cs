@@ -86,11 +86,12 @@ namespace PriroTia.Common
                         // Reads the two array elements in order, each as TValue through the
                         // serializer, into the range type under any Nullable.
                         var rangeType = Nullable.GetUnderlyingType(objectType) ?? objectType;
+                        var valueType = rangeType.GetGenericArguments()[0];
                         reader.Read();
-                        var minimum = serializer.Deserialize(reader, rangeType.GetGenericArguments()[0]);
+                        var minimum = serializer.Deserialize(reader, valueType);
 
                         reader.Read();
-                        var maximum = serializer.Deserialize(reader, rangeType.GetGenericArguments()[0]);
+                        var maximum = serializer.Deserialize(reader, valueType);
 
                         return Activator.CreateInstance(rangeType, minimum, maximum);
                     }

@@ -17,7 +17,8 @@ namespace PriroTia.Common.Tests
             Assert.Equal("SNES", json.ToObject<Game>().Path);
             Assert.Equal("WiiU", JsonConvert.DeserializeObject<Game>("{\"id\":\"a\",\"path\":\"wiiu\"}").Path);
             Assert.Equal("arcade", JsonConvert.DeserializeObject<Game>("{\"id\":\"a\",\"path\":\"arcade\"}").Path);
-            Assert.Equal((Connector.Lua, Game.HiddenState.Public), JsonConvert.DeserializeObject<Game>("{\"id\":\"a\",\"connector\":\"Lua\"}") is var g ? (g.Connector, g.Hidden) : default);
+            var lua = JsonConvert.DeserializeObject<Game>("{\"id\":\"a\",\"connector\":\"Lua\"}");
+            Assert.Equal((Connector.Lua, Game.HiddenState.Public), (lua.Connector, lua.Hidden));
 
             Assert.Equal(new Game("Mario", "smw"), new Game("Other name", "smw", "N64", Connector.Lua));
             Assert.NotEqual(new Game("Mario", "smw"), new Game("Mario", "SMW"));

@@ -169,7 +169,11 @@ namespace PriroTia.Common.Tests
                 server.Files["/info"] = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new PackFile.PackFileInfo { packVersion = version, downloadURL = server.Url + "pack" }));
             }
 
-            async Task<(bool, bool)> Check() => (await local.CheckForUpdates()) is var (success, newer, _, _) ? (success, newer) : default;
+            async Task<(bool, bool)> Check()
+            {
+                var (success, newer, _, _) = await local.CheckForUpdates();
+                return (success, newer);
+            }
 
             Offer(1, KEYS);
             Assert.Equal((true, false), await Check());
