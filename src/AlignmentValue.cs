@@ -51,8 +51,8 @@ namespace PriroTia.Common
 		public override string ToString() => EnumEx.GetName((TValue)EnumValue) ?? FloatValue.ToString("F");
 
 		/// <summary>
-		/// Equality compares the floats, while &gt; and &lt; compare the truncated enum ints. For
-		/// example, 0.251 and 0.259 are neither equal nor ordered.
+		/// Equality and ordering between two values, or a value and a float, compare the floats;
+		/// ordering against an enum member compares the enum ints.
 		/// </summary>
 		public static bool operator ==(AlignmentValue<TValue> v1, AlignmentValue<TValue> v2) => v1.FloatValue == v2.FloatValue;
 		public static bool operator !=(AlignmentValue<TValue> v1, AlignmentValue<TValue> v2) => v1.FloatValue != v2.FloatValue;
@@ -61,8 +61,8 @@ namespace PriroTia.Common
 		public static bool operator ==(AlignmentValue<TValue> v1, float v2) => v1.FloatValue == v2;
 		public static bool operator !=(AlignmentValue<TValue> v1, float v2) => v1.FloatValue != v2;
 
-		public static bool operator >(AlignmentValue<TValue> v1, AlignmentValue<TValue> v2) => (int)v1.EnumValue > (int)v2.EnumValue;
-		public static bool operator <(AlignmentValue<TValue> v1, AlignmentValue<TValue> v2) => (int)v1.EnumValue < (int)v2.EnumValue;
+		public static bool operator >(AlignmentValue<TValue> v1, AlignmentValue<TValue> v2) => v1.FloatValue > v2.FloatValue;
+		public static bool operator <(AlignmentValue<TValue> v1, AlignmentValue<TValue> v2) => v1.FloatValue < v2.FloatValue;
 		public static bool operator >(TValue v1, AlignmentValue<TValue> v2) => (int)(object)v1 > (int)(object)(TValue)v2.EnumValue;
 		public static bool operator <(TValue v1, AlignmentValue<TValue> v2) => (int)(object)v1 < (int)(object)(TValue)v2.EnumValue;
 		public static bool operator >(AlignmentValue<TValue> v1, TValue v2) => (int)(object)(TValue)v1.EnumValue > (int)(object)v2;
@@ -72,10 +72,6 @@ namespace PriroTia.Common
 		public static bool operator >(AlignmentValue<TValue> v1, float v2) => v1.FloatValue > v2;
 		public static bool operator <(AlignmentValue<TValue> v1, float v2) => v1.FloatValue < v2;
 
-		/// <summary>
-		/// &gt;= and &lt;= compare the floats, so they can disagree with &gt; and &lt;, which
-		/// compare the enum ints.
-		/// </summary>
 		public static bool operator >=(AlignmentValue<TValue> v1, AlignmentValue<TValue> v2) => v1.FloatValue >= v2.FloatValue;
 		public static bool operator <=(AlignmentValue<TValue> v1, AlignmentValue<TValue> v2) => v1.FloatValue <= v2.FloatValue;
 		public static bool operator >=(TValue v1, AlignmentValue<TValue> v2) => (int)(object)v1 >= (int)(object)(TValue)v2.EnumValue;
@@ -109,7 +105,7 @@ namespace PriroTia.Common
 			}
 
 			public override AlignmentValue<TValue> ReadJson(JsonReader reader, Type objectType, AlignmentValue<TValue> existingValue, bool hasExistingValue, JsonSerializer serializer)
-				=> (TValue)Activator.CreateInstance(typeof(TValue), IntegerEx.Clamp((float)(reader.ReadAsDouble() ?? 0d), -1f, 1f));
+				=> IntegerEx.Clamp(Convert.ToSingle(reader.Value), -1f, 1f);
 		}
 	}
 }

@@ -219,7 +219,7 @@ namespace PriroTia.Common
       if (obj.GetType() != typeof(Effect)) return false;
       return Equals((Effect)obj);
     }
-    public override int GetHashCode() => ID.GetHashCode();
+    public override int GetHashCode() => ID == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(ID);
 
     private class Converter : JsonConverter<Effect>
     {

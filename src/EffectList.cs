@@ -148,6 +148,8 @@ namespace PriroTia.Common
     {
       public override EffectList ReadJson(JsonReader reader, Type objectType, EffectList existingValue, bool hasExistingValue, JsonSerializer serializer)
       {
+        if (reader.TokenType == JsonToken.Null)
+          return null;
         var load = JArray.Load(reader);
         // Duplicate IDs in the JSON array keep the first occurrence, through the constructor. A
         // null result becomes an empty list.

@@ -70,7 +70,7 @@ namespace PriroTia.Common
       return Equals((Game)obj);
     }
 
-    public override int GetHashCode() => ID.GetHashCode();
+    public override int GetHashCode() => ID?.GetHashCode() ?? 0;
 
     public enum HiddenState : byte
     {

@@ -78,15 +78,16 @@ namespace PriroTia.Common
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            // Values are read as TValue through the serializer, into the range type under any
+            // Nullable.
+            var rangeType = Nullable.GetUnderlyingType(objectType) ?? objectType;
+            var valueType = rangeType.GetGenericArguments()[0];
             switch (reader.TokenType)
             {
                 case JsonToken.StartArray:
                     try
                     {
-                        // Reads the two array elements in order, each as TValue through the
-                        // serializer, into the range type under any Nullable.
-                        var rangeType = Nullable.GetUnderlyingType(objectType) ?? objectType;
-                        var valueType = rangeType.GetGenericArguments()[0];
+                        // Reads the two array elements in order.
                         reader.Read();
                         var minimum = serializer.Deserialize(reader, valueType);
 
@@ -98,9 +99,10 @@ namespace PriroTia.Common
                     finally { reader.Read(); }
 
                 case JsonToken.Integer:
-                    // A bare integer is passed as the maximum with a byte 1 as the minimum, so the
-                    // constructor is called with a byte and the token value.
-                    return Activator.CreateInstance(objectType, (byte)0x01, reader.Value);
+                    // A bare integer is a range holding that one value, as the implicit conversion
+                    // from TValue gives.
+                    var value = serializer.Deserialize(reader, valueType);
+                    return Activator.CreateInstance(rangeType, value, value);
 
                 case JsonToken.Null:
                     return null;

@@ -66,6 +66,8 @@ namespace PriroTia.Common
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            // The range is created as the type under any Nullable.
+            var rangeType = Nullable.GetUnderlyingType(objectType) ?? objectType;
             switch (reader.TokenType)
             {
                 case JsonToken.StartArray:
@@ -81,14 +83,14 @@ namespace PriroTia.Common
 
                         // Token values are passed to the two-argument constructor as read, so a
                         // JSON integer arrives as a boxed long.
-                        return Activator.CreateInstance(objectType, minimum, maximum);
+                        return Activator.CreateInstance(rangeType, minimum, maximum);
                     }
                     finally { reader.Read(); }
 
                 case JsonToken.Integer:
                     // A bare integer such as 10 becomes minimum 1 (passed as a byte) and maximum
                     // 10.
-                    return Activator.CreateInstance(objectType, (byte)0x01, reader.Value);
+                    return Activator.CreateInstance(rangeType, (byte)0x01, reader.Value);
 
                 case JsonToken.Null:
                     return null;

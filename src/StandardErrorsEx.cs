@@ -125,21 +125,18 @@ public static class StandardErrorsEx
                     if (x == null || x.Length == 0) return $"Connector could not connect to the game.";
                     if (x[0] is not Type t) return $"Connector could not connect to the game.";
 
-                    if (!t.IsConstructedGenericType) return $"Connector could not connect to the game.";
-
-                    t = t.GetGenericTypeDefinition();
+                    if (t.IsConstructedGenericType) t = t.GetGenericTypeDefinition();
                     TryLoadConnectorTypes();
                     // Types are matched in the order written, so the first base that matches
-                    // decides the hint. Only open-generic definitions reach this point, because
-                    // non-generic or unconstructed types return early at the checks above.
+                    // decides the hint. A constructed generic type is matched by its definition.
                     if (TypeEx.InheritsOpenGeneric(t, _connectorTypes.GetValueOrDefault("SimpleTCPBase<>")))
                         return $"Connector could not connect to the game. Check the IP/port and try again.";
                     if (TypeEx.InheritsOpenGeneric(t, _connectorTypes.GetValueOrDefault("FileConnector")))
                         return $"Connector could not connect to the game. Check the connector file paths and try again.";
                     if (TypeEx.InheritsOpenGeneric(t, _connectorTypes.GetValueOrDefault("MemoryBufferConnector")))
                         return $"Connector could not connect to the game. Check that the target game is running and verify the buffer addresses.";
-                    // IsAssignableTo is called on an open generic definition here. It is true when
-                    // that definition derives from or implements the connector type.
+                    // IsAssignableTo is true when the type or its definition derives from or
+                    // implements the connector type.
                     if (t.IsAssignableTo(_connectorTypes.GetValueOrDefault("LuaConnector")))
                         return $"Connector could not connect to the game. Check that the emulator and connector script are both running.";
                     if (t.IsAssignableTo(_connectorTypes.GetValueOrDefault("BizhawkConnector")))
@@ -209,8 +206,8 @@ public static class StandardErrorsEx
                 x =>
                 {
                     if (x == null || x.Length == 0)
-                        return "The targeted character or party member was not found.";
-                    return $"{x[0] ?? "The targeted character or party member"} was not found.";
+                        return "The targeted enemy was not found.";
+                    return $"{x[0] ?? "The targeted enemy"} was not found.";
                 }
             )
         },

@@ -87,7 +87,7 @@ namespace PriroTia.Common
             {
                 case TextEncoding.UTF8:
                     // Returns the name as given, using the filtered form only when no name was
-                    // supplied. Any encoding other than Unicode gets the filtered form.
+                    // supplied. Any encoding other than UTF8 gets the filtered form.
                     return _rawName ?? PortableName;
                 case TextEncoding.Ascii:
                 default:
@@ -126,7 +126,7 @@ namespace PriroTia.Common
         /// <summary>
         /// Hashes the same field Equals compares, so equal records hash alike.
         /// </summary>
-        public override int GetHashCode() => PriroTiaID.GetHashCode();
+        public override int GetHashCode() => PriroTiaID?.GetHashCode() ?? 0;
 
         object ICloneable.Clone() => Clone();
         /// <summary>

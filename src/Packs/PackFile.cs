@@ -89,7 +89,7 @@ namespace PriroTia.Common.Packs
 			try
 			{
 				var ccVersion = version.Split('.').Select(ulong.Parse).ToArray();
-				var minCcVersion = MinCCVersion.Split('.').Select(ulong.Parse).ToArray();
+				var minCcVersion = MinCCVersion?.Split('.').Select(ulong.Parse).ToArray() ?? Array.Empty<ulong>();
 
 				var length = Math.Max(ccVersion.Length, minCcVersion.Length);
 				for (var i = 0; i < length; ++i)
@@ -101,7 +101,7 @@ namespace PriroTia.Common.Packs
 					if (p02 > p01) break; //If it's newer, no need to check more
 				}
 
-				minCcVersion = MaxCCVersion.Split('.').Select(ulong.Parse).ToArray();
+				minCcVersion = MaxCCVersion?.Split('.').Select(ulong.Parse).ToArray() ?? new[] { ulong.MaxValue };
 				length = Math.Max(ccVersion.Length, minCcVersion.Length);
 				for (var i = 0; i < length; ++i)
 				{
@@ -154,8 +154,9 @@ namespace PriroTia.Common.Packs
 					return TrySave(zip, publicKey, privateKey);
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				Log.Error(ex);
 				return false;
 			}
 		}

@@ -41,7 +41,7 @@ namespace PriroTia.Common.Packs
         /// </summary>
         public static async Task<(bool, string, PackFile?)> TryDownloadPack(PackRepositoryEntry repositoryEntry, bool updateEntry = true, bool ignoreLocalSignature = false)
         {
-            var web = new WebClient();
+            using var web = new WebClient();
             if(!PackFile.TryLoad(await web.DownloadDataTaskAsync(repositoryEntry.PackURL), out var pack, out var reason, true)) return (false, reason, null);
             // This key check runs before the entry update, so a pack whose key disagrees never
             // changes the entry.
@@ -87,7 +87,7 @@ namespace PriroTia.Common.Packs
         {
             try
             {
-                var web = new WebClient();
+                using var web = new WebClient();
                 return JsonConvert.DeserializeObject<PackRepository>(await web.DownloadStringTaskAsync(url));
             }
             catch (Exception e)

@@ -89,6 +89,8 @@ namespace PriroTia.Common.Tests
             Assert.Same(first, list[new EffectRequest("zap")]);
             Assert.False(list.TryGetValue(new EffectRequest("none"), out _));
             Assert.Equal(new[] { "bolt", "apple", "zap" }, list.Values.OrderBy(e => e, DisplaySortComparer.Instance).Select(e => e.ID));
+            Assert.Contains(new Effect("Zap", "ZAP"), new HashSet<Effect>(list.Values));
+            Assert.Single(new HashSet<Effect> { new Effect("a", null), new Effect("b", null) });
         }
 
         [Fact]
@@ -102,6 +104,7 @@ namespace PriroTia.Common.Tests
             Assert.Null(read["plain"].Alignment);
             Assert.True(read["plain"].NoPooling);
             Assert.Equal(2f, read["plain"].ScaleFactor);
+            Assert.Null(JsonConvert.DeserializeObject<EffectList>("null"));
         }
 
         [Fact]
@@ -146,6 +149,9 @@ namespace PriroTia.Common.Tests
             Assert.True(new Effect("a", "a").Quantity.IsOne);
             Assert.Equal("a [2-5]", new Effect("a", "a") { Quantity = pair }.ToString());
             Assert.Equal("[2,5]", JsonConvert.SerializeObject(pair));
+            Assert.Equal((2u, 5u), ((uint, uint))JsonConvert.DeserializeObject<NumericRange<uint>?>("[2,5]").Value);
+            var retry = JsonConvert.DeserializeObject<Effect>("{\"id\":\"a\",\"retryInterval\":10}").RetryInterval.Value;
+            Assert.Equal((10d, 10d), (retry.Minimum.TotalSeconds, retry.Maximum.TotalSeconds));
 
             var interval = new NonNumericRange<SITimeSpan>(1, 3);
             Assert.Equal((1d, 3d, 2d), (interval.Clamp(0).TotalSeconds, interval.Clamp(4).TotalSeconds, interval.Clamp(2).TotalSeconds));
@@ -173,7 +179,7 @@ namespace PriroTia.Common.Tests
 
             AlignmentValue<Morality> low = 0.251f, high = 0.259f;
             Assert.False(low == high);
-            Assert.False(low < high || low > high);
+            Assert.True(low < high && !(low > high));
             Assert.True(low <= high);
 
             var (orderliness, morality) = alignment;
