@@ -14,21 +14,21 @@ namespace PriroTia.Common
 
 		public int Compare(Effect e1, Effect e2)
 		{
-			var effect1 = e1?.SortName ?? e1?.DisplayName;
-			var effect2 = e2?.SortName ?? e2?.DisplayName;
+			var name1 = e1?.SortName ?? e1?.DisplayName;
+			var name2 = e2?.SortName ?? e2?.DisplayName;
 
 			// A null effect, or one with no name, sorts before any named effect, and two of them
 			// count as equal.
-			if ((effect1 == null) && (effect2 == null))
+			if ((name1 == null) && (name2 == null))
 				return 0;
 
-			if (effect1 == null)
+			if (name1 == null)
 				return -1;
 
-			if (effect2 == null)
+			if (name2 == null)
 				return 1;
 
-			return string.Compare(effect1, effect2, StringComparison.InvariantCultureIgnoreCase);
+			return string.Compare(name1, name2, StringComparison.InvariantCultureIgnoreCase);
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace PriroTia.Common
     public class ParameterList : IReadOnlyList<ParameterDef>, IReadOnlyDictionary<string, ParameterDef>
     {
         private readonly Dictionary<string, ParameterDef> _parameters;
-        private readonly List<ParameterDef> _parameter_list;
+        private readonly List<ParameterDef> _parameterList;
 
         /// <summary>
         /// The input is materialized once, so it is enumerated only once for both the dictionary
@@ -24,7 +24,7 @@ namespace PriroTia.Common
         {
             list = list.ToArray();
             this._parameters = list.ToDictionary((d) => d.ID);
-            _parameter_list = list.ToList();
+            _parameterList = list.ToList();
         }
 
         public ParameterList(IDictionary<string, ParameterDef> list)
@@ -32,13 +32,13 @@ namespace PriroTia.Common
             // The dictionary keys become the lookup keys, even where they differ from each
             // definition's own ID.
             this._parameters = list.ToDictionary();
-            _parameter_list = list.Values.ToList();
+            _parameterList = list.Values.ToList();
         }
 
         public ParameterList(ParameterDef[] list)
         {
             this._parameters = list.ToDictionary((d) => d.ID);
-            _parameter_list = list.ToList();
+            _parameterList = list.ToList();
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace PriroTia.Common
         public bool TryGetValue(string key, out ParameterDef value) => _parameters.TryGetValue(key, out value);
 
         public ParameterDef this[string key] => _parameters[key];
-        public ParameterDef this[int index] => _parameter_list[index];
+        public ParameterDef this[int index] => _parameterList[index];
 
         public IEnumerable<string> Keys => _parameters.Keys;
 
@@ -65,9 +65,9 @@ namespace PriroTia.Common
         /// Enumerating as ParameterDef follows insertion order. The public enumerator yields
         /// key/value pairs in dictionary order.
         /// </summary>
-        IEnumerator<ParameterDef> IEnumerable<ParameterDef>.GetEnumerator() => _parameter_list.GetEnumerator();
+        IEnumerator<ParameterDef> IEnumerable<ParameterDef>.GetEnumerator() => _parameterList.GetEnumerator();
         public IEnumerator<KeyValuePair<string, ParameterDef>> GetEnumerator() => _parameters.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => _parameter_list.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => _parameterList.GetEnumerator();
 
         /// <summary>
         /// Counts dictionary entries; this matches the list because duplicate IDs throw during
@@ -107,19 +107,19 @@ namespace PriroTia.Common
                     return;
                 }
 
-                var j = new JObject();
+                var json = new JObject();
                 if (value._parameters != null)
                 {
-                    foreach (var (ID, list) in value._parameters)
+                    foreach (var (id, definition) in value._parameters)
                     {
-                        var jo = JObject.FromObject(list);
+                        var jo = JObject.FromObject(definition);
                         // The ID is already the property key, so it is not repeated inside each
                         // entry.
                         jo.Remove("id");
-                        j[ID] = jo;
+                        json[id] = jo;
                     }
                 }
-                serializer.Serialize(writer, j);
+                serializer.Serialize(writer, json);
             }
 
             public override ParameterList ReadJson(JsonReader reader, Type objectType, ParameterList existingValue, bool hasExistingValue, JsonSerializer serializer)

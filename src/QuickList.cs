@@ -24,7 +24,7 @@ namespace PriroTia.Common
         /// <summary>
         /// A single value becomes a one-item list through the span constructor.
         /// </summary>
-        public static implicit operator QuickList<TValue>(TValue category) => new QuickList<TValue>(category);
+        public static implicit operator QuickList<TValue>(TValue value) => new QuickList<TValue>(value);
 
         public TValue FirstOrDefault()
         {

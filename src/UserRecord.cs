@@ -43,13 +43,13 @@ namespace PriroTia.Common
         public string[] Subscriptions;
 
         [JsonConstructor]
-        public UserRecord([JsonProperty(PropertyName = "ccUID")] string ccID, [JsonProperty(PropertyName = "profile")] string service, [JsonProperty(PropertyName = "originID")] string serviceID, [JsonProperty(PropertyName = "name")] string name = null, [JsonProperty(PropertyName = "login")] string login = null, [JsonProperty(PropertyName = "image")] string avatarURL = null)
+        public UserRecord([JsonProperty(PropertyName = "ccUID")] string priroTiaID, [JsonProperty(PropertyName = "profile")] string service, [JsonProperty(PropertyName = "originID")] string serviceID, [JsonProperty(PropertyName = "name")] string name = null, [JsonProperty(PropertyName = "login")] string login = null, [JsonProperty(PropertyName = "image")] string avatarURL = null)
         {
             this._rawName = name;
 
             this.Service = service;
             this.ServiceID = serviceID;
-            this.PriroTiaID = ccID;
+            this.PriroTiaID = priroTiaID;
             this.Name = _rawName;
             this.Login = login;
             this.AvatarURL = avatarURL;

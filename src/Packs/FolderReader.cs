@@ -68,7 +68,7 @@ namespace PriroTia.Common.Packs
 				string name = null;
 				var volume = 1.0f;
 				string desc = null;
-				string gameMap = null;
+				string resourceName = null;
 
 				string mediaPath = null;
 				string mediaType = null;
@@ -97,7 +97,7 @@ namespace PriroTia.Common.Packs
 						case ".wav":
 							mediaType = "audio";
 							mediaPath = file;
-							gameMap = Path.GetRelativePath(basePath, file).Replace(Path.GetInvalidPathChars(), "_");
+							resourceName = Path.GetRelativePath(basePath, file).Replace(Path.GetInvalidPathChars(), "_");
 							break;
 
 						case ".mp4":
@@ -107,7 +107,7 @@ namespace PriroTia.Common.Packs
 						case ".webm":
 							mediaType = "video";
 							mediaPath = file;
-							gameMap = Path.GetRelativePath(basePath, file).Replace(Path.GetInvalidPathChars(), "_");
+							resourceName = Path.GetRelativePath(basePath, file).Replace(Path.GetInvalidPathChars(), "_");
 							break;
 					}
 				}
@@ -131,10 +131,10 @@ namespace PriroTia.Common.Packs
 
 					pack.Items.Add(item);
 
-					if (includeResources) pack.Resources[gameMap] = File.ReadAllBytes(mediaPath);
+					if (includeResources) pack.Resources[resourceName] = File.ReadAllBytes(mediaPath);
 					
 					if (!manifest.ContainsKey(safeName)) manifest[safeName] = new Dictionary<string, string>();
-					manifest[safeName]["resourceName"] = gameMap;
+					manifest[safeName]["resourceName"] = resourceName;
 					manifest[safeName]["resourceType"] = mediaType;
 				}
 			}

@@ -52,32 +52,32 @@ namespace PriroTia.Common.Packs
 		public Dictionary<string, byte[]> Resources = new Dictionary<string, byte[]>();
 
 		private const string SIGNING_ALGO = "SHA-512withRSAandMGF1";
-		private const string SIGNING_DIGEST = "WHIRLPOOLPRNG";
+		private const string SIGNING_PRNG = "WHIRLPOOLPRNG";
 
 		[JsonIgnore]
 		public string LoadedPath;
 
 		[JsonIgnore]
-		private UISettings _ui_settings;
+		private UISettings _uiSettings;
 		[JsonIgnore]
 		public UISettings UISettings
 		{
 			get
 			{
-				if (_ui_settings != null)
-					return _ui_settings;
+				if (_uiSettings != null)
+					return _uiSettings;
 
 				if (Resources.TryGetValue("__UISettings", out var data))
 				{
 					var json = Encoding.UTF8.GetString(data);
-					_ui_settings = JsonConvert.DeserializeObject<UISettings>(json);
+					_uiSettings = JsonConvert.DeserializeObject<UISettings>(json);
 				}
 
-				return _ui_settings ?? (_ui_settings = new UISettings());
+				return _uiSettings ?? (_uiSettings = new UISettings());
 			}
 			private set
 			{
-				_ui_settings = value;
+				_uiSettings = value;
 				var json = JsonConvert.SerializeObject(value);
 				var bytes = Encoding.UTF8.GetBytes(json);
 				Resources["__UISettings"] = bytes;
@@ -94,22 +94,22 @@ namespace PriroTia.Common.Packs
 				var length = Math.Max(ccVersion.Length, minCcVersion.Length);
 				for (var i = 0; i < length; ++i)
 				{
-					var p01 = i < minCcVersion.Length ? minCcVersion[i] : 0;
-					var p02 = i < ccVersion.Length ? ccVersion[i] : 0;
+					var bound = i < minCcVersion.Length ? minCcVersion[i] : 0;
+					var part = i < ccVersion.Length ? ccVersion[i] : 0;
 
-					if (p02 < p01) return false;
-					if (p02 > p01) break; //If it's newer, no need to check more
+					if (part < bound) return false;
+					if (part > bound) break; //If it's newer, no need to check more
 				}
 
-				minCcVersion = MaxCCVersion?.Split('.').Select(ulong.Parse).ToArray() ?? new[] { ulong.MaxValue };
-				length = Math.Max(ccVersion.Length, minCcVersion.Length);
+				var maxCcVersion = MaxCCVersion?.Split('.').Select(ulong.Parse).ToArray() ?? new[] { ulong.MaxValue };
+				length = Math.Max(ccVersion.Length, maxCcVersion.Length);
 				for (var i = 0; i < length; ++i)
 				{
-					var p01 = i < minCcVersion.Length ? minCcVersion[i] : 0;
-					var p02 = i < ccVersion.Length ? ccVersion[i] : 0;
+					var bound = i < maxCcVersion.Length ? maxCcVersion[i] : 0;
+					var part = i < ccVersion.Length ? ccVersion[i] : 0;
 
-					if (p02 > p01) return false;
-					if (p02 < p01) break; //If it's older, no need to check more
+					if (part > bound) return false;
+					if (part < bound) break; //If it's older, no need to check more
 				}
 
 				return true;
@@ -207,8 +207,8 @@ namespace PriroTia.Common.Packs
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		private void PrepResources()
 		{
-			if (_ui_settings != null)
-				UISettings = _ui_settings;
+			if (_uiSettings != null)
+				UISettings = _uiSettings;
 		}
 
 		public static bool TryLoad(string path, out PackFile result, out string message, bool verify = true)
@@ -363,7 +363,7 @@ namespace PriroTia.Common.Packs
 		public static (string publicKey, string privateKey) GenerateKeyPair()
 		{
 			var kpGen = new RsaKeyPairGenerator();
-			kpGen.Init(new KeyGenerationParameters(SecureRandom.GetInstance(SIGNING_DIGEST), 4096));
+			kpGen.Init(new KeyGenerationParameters(SecureRandom.GetInstance(SIGNING_PRNG), 4096));
 			var result = kpGen.GenerateKeyPair();
 			return (result.Public.ToPEMString(), result.Private.ToPEMString());
 		}
@@ -470,13 +470,13 @@ namespace PriroTia.Common.Packs
 		}
 		private static ManifestEntry CreateManifestEntry(string privateKey, string path, byte[] data)
 		{
-			var sign = SignerUtilities.InitSigner(SIGNING_ALGO, true, ReadPEM(privateKey), SecureRandom.GetInstance(SIGNING_DIGEST));
+			var sign = SignerUtilities.InitSigner(SIGNING_ALGO, true, ReadPEM(privateKey), SecureRandom.GetInstance(SIGNING_PRNG));
 			sign.BlockUpdate(data, 0, data.Length);
 			return new ManifestEntry { path = path, signature = Base64.ToBase64String(sign.GenerateSignature()) };
 		}
 		private static bool VerifyManifestEntries(string publicKey, IEnumerable<(string signature, byte[] data)> data)
 		{
-			var signer = SignerUtilities.InitSigner(SIGNING_ALGO, false, ReadPEM(publicKey), SecureRandom.GetInstance(SIGNING_DIGEST));
+			var signer = SignerUtilities.InitSigner(SIGNING_ALGO, false, ReadPEM(publicKey), SecureRandom.GetInstance(SIGNING_PRNG));
 			return data.All(d =>
 			{
 				signer.Reset();
