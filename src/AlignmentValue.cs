@@ -30,8 +30,7 @@ namespace PriroTia.Common
 		public AlignmentValue(EnumWrapper<TValue> value)
 		{
 			EnumValue = value;
-			var enumValue = value.Value;
-			FloatValue = (int)(object)enumValue / CONVERSION_FACTOR;
+			FloatValue = (int)(object)value.Value / CONVERSION_FACTOR;
 		}
 
 		public AlignmentValue(float floatValue)

@@ -31,7 +31,7 @@ namespace PriroTia.Common
           var err = String.Format(msg, effect.ID);
 
           Log.Error(err);
-          Log.PostEvent(err, this, LogLevel.Error, "Report");
+          Log.PostEvent(err, this, LogLevel.Error, Tags.Report);
         }
     }
 

@@ -58,7 +58,7 @@ namespace PriroTia.Common
     /// <summary>
     /// Compares IDs case-sensitively, unlike Effect.
     /// </summary>
-    public bool Equals(Game other) => String.Equals(ID, other switch { null => null, Game g => g.ID });
+    public bool Equals(Game other) => String.Equals(ID, other?.ID);
 
     public override bool Equals(object obj)
     {

@@ -34,8 +34,7 @@ namespace PriroTia.Common
 
 		private static void Write(TextWriter writer, object message, LogLevel level, bool omitTimestamp = false)
 		{
-			var msg = (message?.ToString() ?? "(null)");
-			var output = (omitTimestamp ? string.Empty : $"[{DateTimeOffset.UtcNow}] ") + msg;
+			var output = (omitTimestamp ? string.Empty : $"[{DateTimeOffset.UtcNow}] ") + (message?.ToString() ?? "(null)");
 
 			writer.Write("> ");
 			writer.WriteLine(output);

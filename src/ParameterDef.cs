@@ -35,7 +35,7 @@ namespace PriroTia.Common
         /// Parameters built with the type-only constructor have no items, so they enumerate as
         /// empty instead of throwing.
         /// </summary>
-        public IEnumerator<Parameter> GetEnumerator() => (Items?.GetEnumerator()) ?? EMPTY.GetEnumerator();
+        public IEnumerator<Parameter> GetEnumerator() => Items?.GetEnumerator() ?? EMPTY.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public int Count => Items?.Count ?? 0;

@@ -54,7 +54,7 @@ namespace PriroTia.Common
         /// </summary>
         protected class Converter<TList> : JsonConverter<TList> where TList : QuickList<TValue>
         {
-            public override void WriteJson(JsonWriter writer, TList value, JsonSerializer serializer) => serializer.Serialize(writer, (object)value == null ? null : JArray.FromObject(value._list));
+            public override void WriteJson(JsonWriter writer, TList value, JsonSerializer serializer) => serializer.Serialize(writer, value == null ? null : JArray.FromObject(value._list));
 
             public override TList ReadJson(JsonReader reader, System.Type objectType, TList existingValue, bool hasExistingValue, JsonSerializer serializer)
             {

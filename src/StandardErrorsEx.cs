@@ -425,10 +425,9 @@ public static class StandardErrorsEx
                 {
                     if (x == null || x.Length == 0)
                         return "The object to modify is already in the target state.";
-                    // By this point x is known to be non-null. One argument names the object. A
-                    // second argument replaces "in the target state" and is used after "is
-                    // already".
-                    if ((x?.Length ?? 0) == 1)
+                    // One argument names the object. A second argument replaces "in the target
+                    // state" and is used after "is already".
+                    if (x.Length == 1)
                         return $"The {x[0] ?? "object to modify"} is already in the target state.";
 
                     return $"The {x[0] ?? "object to modify"} is already {x[1] ?? "in the target state"}.";

@@ -63,13 +63,12 @@ public class StringFormatter
 
     public override string ToString()
     {
-        var parameters = _parameters;
         return string.Format(REPLACEMENT.Replace(Template, m =>
         {
             var key = m.Groups["key"].Value;
             var format = m.Groups["format"].Value;
 
-            var value = parameters.FirstOrDefault(p => string.Equals(p.Key, key));
+            var value = _parameters.FirstOrDefault(p => string.Equals(p.Key, key));
             // Placeholders with unknown keys are left as written. The combined string then goes to
             // string.Format, which throws FormatException if such a leftover placeholder is not a
             // valid composite-format item.
@@ -78,7 +77,7 @@ public class StringFormatter
             // Rewrites a named placeholder as a positional one. For example, with "a" added
             // second, "{a:X2}" becomes "{1:X2}" and "{a}" becomes "{1:}". Literal braces elsewhere
             // in the template are also handled by string.Format.
-            return $"{{{parameters.IndexOfKey(key)}:{format}}}";
+            return $"{{{_parameters.IndexOfKey(key)}:{format}}}";
         }), _parameters.Select(p => p.Value).ToArray());
     }
 

@@ -66,10 +66,9 @@ namespace PriroTia.Common
                 var v = Name;
                 if (!string.IsNullOrWhiteSpace(v))
                 {
-                        v = PORTABLE_NAME_INVALID_CHARS.Replace(v, string.Empty);
-                        if (!string.IsNullOrWhiteSpace(v))
-                            return v;
-                    
+                    v = PORTABLE_NAME_INVALID_CHARS.Replace(v, string.Empty);
+                    if (!string.IsNullOrWhiteSpace(v))
+                        return v;
                 }
                 v = Login;
                 if (string.IsNullOrWhiteSpace(v))

@@ -74,7 +74,7 @@ namespace PriroTia.Common.Converters
             // Needs at least two elements; extra ones are ignored and null ones become 0, so [1.5,
             // null] gives (1.5, 0).
             effectRequest.RetryInterval = jObject["retryInterval"] is not JArray { Count: > 1 } retryInterval ? null
-                : ((( SITimeSpan)((double?)retryInterval[0] ?? 0), (SITimeSpan)((double?)retryInterval[1] ?? 0)));
+                : ((SITimeSpan)((double?)retryInterval[0] ?? 0), (SITimeSpan)((double?)retryInterval[1] ?? 0));
 
             return effectRequest;
 

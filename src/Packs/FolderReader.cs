@@ -28,7 +28,7 @@ namespace PriroTia.Common.Packs
 				var id = 0;
 				AddFolder(pack, manifest, settings, sourcePath, ref id, sourcePath, includeResources, null);
 
-				pack.Resources[@"manifest"] = UTF8Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(manifest));
+				pack.Resources["manifest"] = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(manifest));
 
 				pack.UISettings.Merge(settings, true);
 				if (PackFile.TryLoad(destPath, out var existing, out _, false))
