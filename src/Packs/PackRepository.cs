@@ -5,7 +5,6 @@ using Newtonsoft.Json.Converters;
 using System.Net;
 using System.Security.Cryptography;
 using JetBrains.Annotations;
-using PriroTia.Common.Packs;
 
 namespace PriroTia.Common.Packs
 {
